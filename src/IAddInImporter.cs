@@ -41,4 +41,37 @@ namespace Microsoft.DynamicsNAV.AddInImporter
         [ComVisible(true)]
         void Add(IAddInInfo info);
     }
+
+    /// <summary>
+    /// COM view of one control add-in that the importer found.
+    /// </summary>
+    [ComVisible(true)]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    [Guid("F70FA7D3-6C3B-4e9f-99D0-B7BE042F5001")]
+    public interface IAddInInfo
+    {
+        /// <summary>
+        /// The name given in the add-in's ControlAddInExport attribute.
+        /// </summary>
+        string AddInName
+        { get; set; }
+
+        /// <summary>
+        /// The assembly's public key token as 16 lowercase hex digits.
+        /// </summary>
+        string PublicKey
+        { get; set; }
+
+        /// <summary>
+        /// The assembly version, empty when its major and minor parts are both 0.
+        /// </summary>
+        string Version
+        { get; set; }
+
+        /// <summary>
+        /// The text of the add-in's Description attribute, if any.
+        /// </summary>
+        string Description
+        { get; set; }
+    }
 }
