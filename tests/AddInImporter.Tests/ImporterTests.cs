@@ -87,7 +87,7 @@ namespace Microsoft.DynamicsNAV.AddInImporter.Tests
         {
             IAddInInfoCollection addIns = Import(AddInOne, NotAnAssembly, AddInTwo);
 
-            Assert.Equal(new[] { "FirstAddIn", "ChartAddIn", "SecondAddIn", "SharedAddIn" }, Entries(addIns).Select(e => e.Split('|')[0]));
+            Assert.Equal(new[] { "FirstAddIn|1.2.0.0|The first add-in", "ChartAddIn|1.2.0.0|A chart", "SecondAddIn||", "SharedAddIn||" }, Entries(addIns));
             Assert.Empty(_boxes);
         }
 
