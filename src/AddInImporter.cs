@@ -133,8 +133,7 @@ namespace Microsoft.DynamicsNAV.AddInImporter
                 try
                 {
                     // Identify all exported types
-                    Type[] types = assembly.GetExportedTypes();
-                    foreach (Type type in types)
+                    foreach (Type type in assembly.GetExportedTypes())
                     {
                         if (type.IsClass)
                         {
@@ -159,10 +158,9 @@ namespace Microsoft.DynamicsNAV.AddInImporter
                                 }
 
                                 // Interfaces associated with Control Add-in are also accepted
-                                Type[] ifTypes = type.GetInterfaces();
                                 // Interfaces are checked only for classes that carry the export
                                 // attribute themselves.
-                                foreach (Type ifType in ifTypes)
+                                foreach (Type ifType in type.GetInterfaces())
                                 {
                                     attribute = Attribute.GetCustomAttribute(ifType, typeof(ControlAddInExportAttribute), false) as ControlAddInExportAttribute;
                                     if ((attribute != null) && (!String.IsNullOrEmpty(attribute.Name)))
