@@ -20,12 +20,12 @@ namespace Microsoft.DynamicsNAV.AddInImporter
         /// Created once so the same delegate instance is added and removed; a new delegate each
         /// time would leave the subscription in place after the removal.
         /// </summary>
-        ResolveEventHandler _resolveEvent;
+        ResolveEventHandler _resolveHandler;
         string _directory;
 
         public AddInImporter()
         {
-            _resolveEvent = new ResolveEventHandler(HandleAssemblyResolve);
+            _resolveHandler = new ResolveEventHandler(HandleAssemblyResolve);
         }
 
         // This even handler is invoked if the Runtime or Compiler is not able to load the add-in assembly
@@ -125,7 +125,7 @@ namespace Microsoft.DynamicsNAV.AddInImporter
                 // The resolve handler reads this folder, so it must be set before the handler is
                 // attached and before types are enumerated.
                 _directory = Path.GetDirectoryName(fileName);
-                AppDomain.CurrentDomain.AssemblyResolve += _resolveEvent;
+                AppDomain.CurrentDomain.AssemblyResolve += _resolveHandler;
 
                 // Dependencies are resolved while exported types and their attributes are read, so
                 // the handler stays attached for that whole block and is always detached
@@ -189,7 +189,7 @@ namespace Microsoft.DynamicsNAV.AddInImporter
                 }
                 finally
                 {
-                    AppDomain.CurrentDomain.AssemblyResolve -= _resolveEvent;
+                    AppDomain.CurrentDomain.AssemblyResolve -= _resolveHandler;
                 }
             }
             catch (FileNotFoundException notFoundEx)
