@@ -28,7 +28,7 @@ namespace Microsoft.DynamicsNAV.AddInImporter
             _resolveHandler = new ResolveEventHandler(HandleAssemblyResolve);
         }
 
-        // This even handler is invoked if the Runtime or Compiler is not able to load the add-in assembly
+        // This event handler is invoked if the Runtime or Compiler is not able to load the add-in assembly
         // It is assumed that the add-in assembly dependencies are situated in the same directory as the primary add-in assembly
         Assembly HandleAssemblyResolve(Object sender, ResolveEventArgs args)
         {
